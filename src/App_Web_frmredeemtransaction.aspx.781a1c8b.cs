@@ -60,6 +60,7 @@ public class MF_frmRedeemTransaction : BasePage, IRequiresSessionState
         try
         {
             Master.btnClickedEvent += new EventHandler<EventArgs>(Master_btnClickedEvent);
+            Master.ddlFolioClickedEvent += new EventHandler<EventArgs>(Master_ddlFolioClickedEvent);
             Master.TransactionType = "R";
             Master.PageTitle = "Mutual Fund - Place Order Redeem";
             if (!Page.IsPostBack)
