@@ -13,13 +13,11 @@ namespace FT.GenericBL
         public List<string> Messages = new List<string>();
     }
 
-    [Serializable]
     public class UserInfo
     {
         public string MFConString;
     }
 
-    [Serializable]
     public class LoggedinUser
     {
         public string UserId;

@@ -7,7 +7,8 @@ using Xunit;
 public class RedeemTests
 {
     const string Scheme = "MF/frmRedeemTransaction.aspx?SchemeCode=S1&AMCCode=A1";
-    const string LastOrder = "select concat_ws('|', user_id, folio_no, allocation_mode, close_account, redeem_option, units, amount) from mf_order";
+    const string Orders = "select concat_ws('|', user_id, folio_no, allocation_mode, close_account, redeem_option, units, amount) from mf_order";
+    const string LastOrder = Orders + " order by transaction_no desc limit 1";
     const string CountOrders = "select count(*) from mf_order";
     readonly HttpClient client = new(new HttpClientHandler { CookieContainer = new CookieContainer() });
     Uri url = new("http://127.0.0.1:8080/");
@@ -62,13 +63,13 @@ public class RedeemTests
         Assert.Contains(">100.0000<", html);
         await Order();
         Assert.Contains("Your redemption order is placed.", html);
-        Assert.Equal("C1|F1||Y|1|100.0000|0.00", Sql(LastOrder + " order by transaction_no desc limit 1"));
+        Assert.Equal("C1|F1||Y|1|100.0000|0.00", Sql(LastOrder));
         await Open(Scheme);
         await Order("rRedeem=rUnitsToBeRedeemed", "txtUnitsRedeemed=10");
-        Assert.Equal("C1|F1|||2|10.0000|0.00", Sql(LastOrder + " order by transaction_no desc limit 1"));
+        Assert.Equal("C1|F1|||2|10.0000|0.00", Sql(LastOrder));
         await Open(Scheme);
         await Order("rRedeem=rAmountToBeRedeemed", "txtAmountRedeemed=500");
-        Assert.Equal("C1|F1|||3|0.0000|500.00", Sql(LastOrder + " order by transaction_no desc limit 1"));
+        Assert.Equal("C1|F1|||3|0.0000|500.00", Sql(LastOrder));
     }
 
     [Fact]
@@ -95,7 +96,7 @@ public class RedeemTests
         string orders = Sql(CountOrders);
         await Order("txtUnitsRedeemed=5");
         Assert.Contains("Your redemption order is changed.", html);
-        Assert.Equal("C1|F2|F||2|5.0000|0.00", Sql(LastOrder + " where transaction_no = 1"));
+        Assert.Equal("C1|F2|F||2|5.0000|0.00", Sql(Orders + " where transaction_no = 1"));
         Assert.Equal(orders, Sql(CountOrders));
     }
 
@@ -113,7 +114,7 @@ public class RedeemTests
         await Post("txtClientId=C2", "ddlGroupId=G2", "btnGo=Go");
         Assert.Contains(">60.0000<", html);
         await Order();
-        Assert.Equal("C2|F3||Y|1|60.0000|0.00", Sql(LastOrder + " order by transaction_no desc limit 1"));
+        Assert.Equal("C2|F3||Y|1|60.0000|0.00", Sql(LastOrder));
     }
 
     [Fact]
