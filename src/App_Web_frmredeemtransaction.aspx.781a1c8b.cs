@@ -176,6 +176,7 @@ public class MF_frmRedeemTransaction : BasePage, IRequiresSessionState
         catch (Exception exc)
         {
             ErrorLog.WriteLog("frmRedeemTransaction.aspx", "Page_Load", exc.ToString());
+            Master.SetErrorMessage(MsgManager.GetMsgCodeValue("MF45"), false);
         }
     }
 
