@@ -1,4 +1,4 @@
-<%@ Page Language="C#" MasterPageFile="~/MF/MasterPages/Transactions.master" Src="~/src/App_Web_frmredeemtransaction.aspx.781a1c8b.cs" Inherits="MF_frmRedeemTransaction" %>
+<%@ Page Language="C#" MasterPageFile="~/MF/MasterPages/Transactions.master" Src="frmRedeemTransaction.aspx.cs" Inherits="MF_frmRedeemTransaction" %>
 <%@ Register TagPrefix="ft" Namespace="FTWebControl" Assembly="FT" %>
 <asp:Content ContentPlaceHolderID="cphMain" runat="server">
 <style type="text/css">div[id$=divConfirm] { display: none; }</style>
