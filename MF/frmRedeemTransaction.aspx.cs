@@ -226,7 +226,7 @@ public class MF_frmRedeemTransaction : BasePage, IRequiresSessionState
         }
         else
         {
-           GenericResponse objGenericResponse = MFManager.GetUserAMCDetails(strUserId, strGroupId, Convert.ToInt32("1"), strSchemeCode, strAMCCode,
+           GenericResponse objGenericResponse = MFManager.GetUserAMCDetails(strUserId, strGroupId, 1, strSchemeCode, strAMCCode,
                strFolioNo, SessionManager.GetLoggedinUser.UserInfo.MFConString);
            if (objGenericResponse.ResponseStatus && objGenericResponse.ResponseDataset.Tables.Count > 0)
            {
@@ -309,15 +309,13 @@ public class MF_frmRedeemTransaction : BasePage, IRequiresSessionState
             {
                 objTransactionDetails.TransactionMode = ((int)MFConstants.TRANSACTION_MODE.NEW).ToString();
             }
-            double nSchemeUnits = 0;
             double nUnitsRequests = 0;
             double nAmountRequested = 0;
             //Check Redeem type
             if (rRedeemAllUnit.Checked)
             {
                 //Get Scheme Available Units
-                nSchemeUnits = Master.GetRedeemUnits();
-                nUnitsRequests = nSchemeUnits;
+                nUnitsRequests = Master.GetRedeemUnits();
                 objTransactionDetails.CloseAccount = "Y";
                 objTransactionDetails.RedeemOption = ((int)(MFConstants.REDEEM_TYPE.ENTIRE_BALANCE)).ToString();
             }
